@@ -48,7 +48,7 @@ public class CarAI : MonoBehaviour
 	
 	
 	public Obstacle firstObstacle;
-	private float firstObstDist;
+	private float firstObstDist = 100f;
 	
 	public bool avoiding;
 	
