@@ -51,6 +51,7 @@ public class CarTests : HostTests
 		car.car = car.transform;
 		car.AI = ai;
 		car.wheels = new Transform[] { Make<Transform>() };
+		Make<Camera>().transform.SetParent(car.transform);
 		car.gameObject.SendMessage("Start");
 		return car;
 	}
@@ -139,15 +140,8 @@ public class CarTests : HostTests
 	[Fact]
 	public void AICarTurnsOffItsCameraAndChasesItsTarget()
 	{
-		CarAI car = Make<CarAI>();
-		Camera cam = Make<Camera>();
-		cam.transform.SetParent(car.transform);
-		car.car = car.transform;
-		car.AI = true;
-		car.wheels = new Transform[0];
-		car.gameObject.AddComponent<Rigidbody>();
-		car.gameObject.SendMessage("Start");
-		Assert.False(cam.gameObject.activeSelf);
+		CarAI car = Car(true);
+		Assert.False(car.GetComponentInChildren<Camera>().gameObject.activeSelf);
 		car.SetTarget(Make<Transform>(3f, 10f));
 		Frames(car, 5);
 		Assert.True(Steer(car) > 0f);
