@@ -44,14 +44,14 @@ public class ProgressBar : MonoBehaviour
 		}
 		else
 		{
-			mask.anchorMax = new Vector2(0f, normVal);
+			mask.anchorMax = new Vector2(1f, normVal);
 		}
 		
 		
 		// Zero sizeDelta makes the mask fill exactly the span between its anchors.
 		mask.sizeDelta = new Vector2(0f, 0f);
 		
-		mask.localPosition = new Vector3(mask.rect.width / 2f - parentRT.rect.width / 2f, 0f, 0f);
+		mask.localPosition = new Vector3(mask.rect.width / 2f - parentRT.rect.width / 2f, mask.rect.height / 2f - parentRT.rect.height / 2f, 0f);
 	}
 	
 	/// <summary>

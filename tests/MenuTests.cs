@@ -115,6 +115,10 @@ public class MenuTests : HostTests
 		Assert.Equal(50f, bar.mask.rect.width);
 		bar.gameObject.SendMessage("Start");
 		Assert.Equal(200f, bar.bg.rect.width);
+		bar.horizontal = false;
+		bar.SetVal(25f);
+		Assert.Equal(200f, bar.mask.rect.width);
+		Assert.Equal(-7.5f, bar.mask.localPosition.y);
 	}
 	
 	[Fact]
