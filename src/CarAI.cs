@@ -274,24 +274,24 @@ public class CarAI : MonoBehaviour
 		// Chases the target only while the nearest obstacle is more than 5 units ahead.
 		if(target != null && firstObstDist > 5f)
 		{
-			Vector3 direct = target.position - transform.position;
+			Vector3 toTarget = target.position - transform.position;
 			
 			// Lateral offset of the target; beyond ±1 the AI turns toward it, e.g. 2 gives
 			// maxSteer 0.6, capped at 1.
-			float sphere = Vector3.Dot(car.rotation * car.right, direct);
+			float sideOffset = Vector3.Dot(car.rotation * car.right, toTarget);
 			
-			if(sphere < -1f)
+			if(sideOffset < -1f)
 			{
-				maxSteer = 0.1f - (1f + sphere)/2f;
+				maxSteer = 0.1f - (1f + sideOffset)/2f;
 				if(maxSteer > 1f)
 					maxSteer = 1f;
 				
 				turningLeft = true;
 				turningRight = false;
 			}
-			else if(sphere > 1f)
+			else if(sideOffset > 1f)
 			{
-				maxSteer = 0.1f + (sphere - 1f)/2f;
+				maxSteer = 0.1f + (sideOffset - 1f)/2f;
 				if(maxSteer > 1f)
 					maxSteer = 1f;
 				
@@ -308,9 +308,9 @@ public class CarAI : MonoBehaviour
 			
 			// Nitro is used only while the target is more than 0.5 units ahead along the car's
 			// forward axis.
-			float cylinder = Vector3.Dot(car.rotation * car.forward, direct);
+			float forwardOffset = Vector3.Dot(car.rotation * car.forward, toTarget);
 			
-			if(cylinder > 0.5f)
+			if(forwardOffset > 0.5f)
 			{
 				nitro = true;
 			}
