@@ -445,8 +445,8 @@ public class CarAI : MonoBehaviour
 		
 		obstacles.Add(obstacle);
 		
-		Vector3 direction = obstacle.transform.position - transform.position;
-		float dist = Vector3.Dot(car.rotation * car.forward, direction);
+		Vector3 toObstacle = obstacle.transform.position - transform.position;
+		float dist = Vector3.Dot(car.rotation * car.forward, toObstacle);
 		
 		if(firstObstacle != null)
 		{
@@ -482,8 +482,8 @@ public class CarAI : MonoBehaviour
 			if(obstacle == null)
 				continue;
 			
-			Vector3 direction = obstacle.transform.position - transform.position;
-			float dist = Vector3.Dot(car.rotation * car.forward, direction);
+			Vector3 toObstacle = obstacle.transform.position - transform.position;
+			float dist = Vector3.Dot(car.rotation * car.forward, toObstacle);
 			
 			if(dist < firstObstDist)
 			{
