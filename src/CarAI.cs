@@ -413,12 +413,12 @@ public class CarAI : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Only a zero or negative wh crashes the car; the sign of side picks the direction of the
+	/// Only a zero or negative health crashes the car; the sign of side picks the direction of the
 	/// sideways push.
 	/// </summary>
-	public void Hit(float wh, int side)
+	public void Hit(float health, int side)
 	{
-		if(wh <= 0f)
+		if(health <= 0f)
 		{
 			crashed = true;
 			direction = 0f;
